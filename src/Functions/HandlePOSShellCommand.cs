@@ -442,8 +442,7 @@ namespace TordaBex.Functions
                 token.ThrowIfCancellationRequested();
 
                 int exitCode = process.ExitCode;
-                // Only exit code 1 counts as success here, whatever the message table says for it.
-                if (exitCode == 1)
+                if (exitCode == 0)
                 {
                     simpleSignerResponse.Succeeded = true;
                     simpleSignerResponse.ExitCode = exitCode;
