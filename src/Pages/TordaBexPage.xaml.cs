@@ -29,7 +29,7 @@ namespace TordaBex.Pages
         /// <summary>
         /// The WebView2 finishes initialising once the page is shown in the window.
         /// </summary>
-        public async void InitializeAsync()
+        private async void InitializeAsync()
         {
             try
             {
