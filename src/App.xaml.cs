@@ -95,8 +95,9 @@ namespace TordaBex
             {
                 Log.Error($"OnStartup:" + ex.Message);
                 MessageBox.Show("OnStartup: " + ex.ToString());
-                // If startup fails before the provider is built, ServiceProvider stays null and no
-                // window is shown, so OnExit and StartCleanUpPDF must check for null.
+                // No window may be open, so the shell shuts down itself. If the provider was not
+                // built yet, ServiceProvider stays null, so OnExit and StartCleanUpPDF check for null.
+                Shutdown();
                 return;
             }
 

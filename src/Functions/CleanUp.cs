@@ -151,9 +151,8 @@ namespace TordaBex.Functions
                         }
                     }
 
-                    // A folder is removed only when no files of any kind remain; it still throws,
-                    // and so ends the pass, if it holds subfolders.
-                    if (dir.GetFiles().Length == 0)
+                    // A folder is removed only when no files or subfolders remain.
+                    if (dir.GetFileSystemInfos().Length == 0)
                     {
                         dir.Delete();
                     }

@@ -242,7 +242,8 @@ namespace TordaBex.Functions
         /// <summary>
         /// Steps in order: download URL, download, sign, upload URL, upload. Each step's failure
         /// posts one result and stops. Cancellation is checked between steps. The finally block
-        /// always clears the shared token source, so a later CANCELPAD reports "Not running".
+        /// clears the shared token source while it is still this job's, so a later CANCELPAD
+        /// reports "Not running" and a newer job keeps its own.
         /// </summary>
         private async Task HandleSignPad(POSShellCommand posShellCommand, CancellationToken token)
         {
@@ -365,8 +366,11 @@ namespace TordaBex.Functions
             }
             finally
             {
-                cancellationTokenSource?.Dispose();
-                cancellationTokenSource = null;
+                if (cancellationTokenSource?.Token == token)
+                {
+                    cancellationTokenSource?.Dispose();
+                    cancellationTokenSource = null;
+                }
             }
         }
 
@@ -426,7 +430,7 @@ namespace TordaBex.Functions
                 var arguments = "\"" + Path.Combine(downloadFolder, fileName) + "\" " + _shellSettings.SimpleSignerArguments;
                 Log.Information("SimpleSigner: " + processPath + " " + arguments);
 
-                var process = new Process
+                using var process = new Process
                 {
                     StartInfo =
                     {
@@ -436,7 +440,7 @@ namespace TordaBex.Functions
                 };
 
                 process.Start();
-                token.Register(() => process.Kill());
+                using var registration = token.Register(() => process.Kill());
 
                 process.WaitForExit();
                 token.ThrowIfCancellationRequested();

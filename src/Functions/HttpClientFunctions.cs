@@ -36,9 +36,7 @@ namespace TordaBex.Functions
             GCPStorageUrlResponse _GCPStorageUrlResponse = new GCPStorageUrlResponse();
             try
             {
-                // Query values are inserted without URL-encoding, so names with '&', '#' or spaces
-                // change the query.
-                var url = $"{_shellSettings.APIMUrl}/AttachmentsFrontend/Attachments/Attachments/GetDownloadUrl?AttachmentsId={attachmentsId}&File={fileName}";
+                var url = $"{_shellSettings.APIMUrl}/AttachmentsFrontend/Attachments/Attachments/GetDownloadUrl?AttachmentsId={Uri.EscapeDataString(attachmentsId)}&File={Uri.EscapeDataString(fileName)}";
                 var httpClient = _httpClientFactory.CreateClient();
                 var request = new HttpRequestMessage(HttpMethod.Get, url);
                 request.Headers.Add("Accept", "application/json");
@@ -86,7 +84,7 @@ namespace TordaBex.Functions
             GCPStorageUrlResponse _GCPStorageUrlResponse = new GCPStorageUrlResponse();
             try
             {
-                var url = $"{_shellSettings.APIMUrl}/AttachmentsFrontend/Attachments/Attachments/GetUploadUrl?AttachmentsId={attachmentsId}&File={GCPFileName}";
+                var url = $"{_shellSettings.APIMUrl}/AttachmentsFrontend/Attachments/Attachments/GetUploadUrl?AttachmentsId={Uri.EscapeDataString(attachmentsId)}&File={Uri.EscapeDataString(GCPFileName)}";
                 var httpClient = _httpClientFactory.CreateClient();
                 var request = new HttpRequestMessage(HttpMethod.Get, url);
                 request.Headers.Add("Accept", "application/json");
@@ -147,9 +145,7 @@ namespace TordaBex.Functions
 
                 using var s = await httpClient.GetStreamAsync(downloadUrl, token);
                 using var fs = new FileStream(downloadPath, FileMode.Create);
-                // The copy is synchronous and ignores the token, so cancellation only applies
-                // while the response is being opened.
-                s.CopyTo(fs);
+                await s.CopyToAsync(fs, token);
                 _GCPStorageResponse.Succeeded = true;
                 _GCPStorageResponse.Folder = downloadFolder;
                 _GCPStorageResponse.FileName = downloadFileName;
@@ -179,11 +175,11 @@ namespace TordaBex.Functions
             {
                 var httpClient = _httpClientFactory.CreateClient();
                 var uploadPath = Path.Combine(downloadFolder, downloadFileName);
-                var request = new HttpRequestMessage(HttpMethod.Put, uploadUrl);
-                FileStream fileStream = File.OpenRead(uploadPath);
+                using var request = new HttpRequestMessage(HttpMethod.Put, uploadUrl);
+                using FileStream fileStream = File.OpenRead(uploadPath);
                 request.Content = new StreamContent(fileStream);
                 request.Content.Headers.ContentType = new MediaTypeHeaderValue("application/pdf"); ;
-                var response = await httpClient.SendAsync(request, token);
+                using var response = await httpClient.SendAsync(request, token);
                 if (response.IsSuccessStatusCode)
                 {
                     _GCPStorageResponse.Succeeded = true;

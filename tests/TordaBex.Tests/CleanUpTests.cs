@@ -25,12 +25,15 @@ namespace TordaBex.Tests
             var old = Pdf("att-1", "old.pdf", oldDays);
             var young = Pdf("att-1", "young.pdf", youngDays);
             var onlyOld = Pdf("att-2", "old.pdf", oldDays);
+            // A folder that holds only a subfolder.
+            var nested = Pdf(Path.Combine("att-0", "sub"), "old.pdf", oldDays);
 
             ((CleanUp)shell.Get<ICleanUp>()).CleanUpDownloadedFiles(option, CancellationToken.None);
 
             Assert.Equal(!oldDeleted, File.Exists(old));
             Assert.True(File.Exists(young));
             Assert.Equal(!oldDeleted, Directory.Exists(Path.GetDirectoryName(onlyOld)));
+            Assert.Equal(!oldDeleted, File.Exists(nested));
         }
     }
 }

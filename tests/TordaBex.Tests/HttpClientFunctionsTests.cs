@@ -73,6 +73,8 @@ namespace TordaBex.Tests
             Assert.True(upload.Succeeded);
             Assert.Equal("a.pdf", upload.GCPFileName);
             Assert.Equal(File.ReadAllBytes(localFile), handler.Stored);
+            // The upload has let go of the local file.
+            using (new FileStream(localFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
             Assert.Equal("application/pdf", handler.StoredType);
             Assert.Equal(new[]
             {
@@ -83,6 +85,19 @@ namespace TordaBex.Tests
             }, handler.Requests.Select(r => r.RequestUri!.ToString()));
             Assert.All(handler.Requests.Where(r => r.RequestUri!.ToString().StartsWith(APIM)),
                 r => Assert.Equal("Bearer tok", r.Headers.Authorization?.ToString()));
+        }
+
+        [Fact]
+        public async Task NamesReachTheApiWhole()
+        {
+            using var shell = Shell(new StorageHandler());
+            var functions = shell.Get<IHttpClientFunctions>();
+
+            var downloadUrl = await functions.GetDownloadUrl("tok", "att 1", "a b&c#1.pdf", CancellationToken.None);
+            var uploadUrl = await functions.GetUploadUrl("tok", "att 1", "a-1.pdf", "a b&c#1.pdf", CancellationToken.None);
+
+            Assert.Equal("http://storage.test/att 1/a b&c#1.pdf", downloadUrl.Url);
+            Assert.Equal("http://storage.test/att 1/a b&c#1.pdf", uploadUrl.Url);
         }
 
         [Fact]
