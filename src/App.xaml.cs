@@ -156,9 +156,8 @@ namespace TordaBex
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var logTest = ex.Message;
             }
 
         }
