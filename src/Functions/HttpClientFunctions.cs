@@ -71,7 +71,7 @@ namespace TordaBex.Functions
                 _GCPStorageUrlResponse.FileName = fileName;
                 _GCPStorageUrlResponse.GCPFileName = fileName;
                 _GCPStorageUrlResponse.Message = "Exception";
-                _GCPStorageUrlResponse.ExceptionMessage = ex.Message.ToString();
+                _GCPStorageUrlResponse.ExceptionMessage = ex.Message;
                 return _GCPStorageUrlResponse;
             }
         }
@@ -117,7 +117,7 @@ namespace TordaBex.Functions
                 _GCPStorageUrlResponse.FileName = fileName;
                 _GCPStorageUrlResponse.GCPFileName = GCPFileName;
                 _GCPStorageUrlResponse.Message = "Exception";
-                _GCPStorageUrlResponse.ExceptionMessage = ex.Message.ToString();
+                _GCPStorageUrlResponse.ExceptionMessage = ex.Message;
                 return _GCPStorageUrlResponse;
             }
         }
@@ -205,7 +205,7 @@ namespace TordaBex.Functions
                 _GCPStorageResponse.FileName = downloadFileName;
                 _GCPStorageResponse.GCPFileName = GCPFileName;
                 _GCPStorageResponse.Message = "Exception";
-                _GCPStorageResponse.ExceptionMessage = ex.Message.ToString();
+                _GCPStorageResponse.ExceptionMessage = ex.Message;
                 return _GCPStorageResponse;
             }
         }
